@@ -54,6 +54,7 @@ namespace Agilent.B1500.StaService.Tests
         public static Process Start(string command, string exe, string tempDir, params string[] args)
         {
             ProcessStartInfo info = new ProcessStartInfo(command, "\"" + Path.Combine(Bin, exe) + "\" " + string.Join(" ", args));
+            info.WorkingDirectory = Bin;
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             info.EnvironmentVariables["TMPDIR"] = tempDir;

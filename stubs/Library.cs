@@ -51,8 +51,7 @@ namespace Agilent.B1500.Library
 
         internal static void Import(string name, byte[] content, string[] args)
         {
-            transaction.Definitions.Add(new KeyValuePair<string, byte[]>(name, content));
-            transaction.Lines.Add(args.Length > 0 ? name + "\t" + string.Join("\t", args) : name);
+            transaction.Definitions.Add(new KeyValuePair<string, byte[]>(args.Length > 0 ? name + "\t" + string.Join("\t", args) : name, content));
         }
 
         public static void Terminate()
@@ -70,7 +69,7 @@ namespace Agilent.B1500.Library
             {
                 foreach (string line in File.ReadAllLines(list))
                 {
-                    string name = line.Split('\t')[0];
+                    string name = NameOf(line);
                     try
                     {
                         File.OpenRead(Path.Combine(libPath, name)).Close();
@@ -88,11 +87,17 @@ namespace Agilent.B1500.Library
             }
         }
 
+        /// <summary>A definition's file name: the first field of its line in definitions.lst.</summary>
+        private static string NameOf(string line)
+        {
+            return line.Split('\t')[0];
+        }
+
         private class Transaction : ITransaction
         {
             private string libPath;
+            // Each imported definition: its line in definitions.lst and its content.
             internal List<KeyValuePair<string, byte[]>> Definitions = new List<KeyValuePair<string, byte[]>>();
-            internal List<string> Lines = new List<string>();
 
             public Transaction(string libPath)
             {
@@ -104,19 +109,18 @@ namespace Agilent.B1500.Library
                 string list = Path.Combine(libPath, DefinitionList);
                 List<string> lines = new List<string>();
 
-                foreach (KeyValuePair<string, byte[]> definition in Definitions)
-                {
-                    File.WriteAllBytes(Path.Combine(libPath, definition.Key), definition.Value);
-                }
                 if (File.Exists(list))
                 {
                     lines.AddRange(File.ReadAllLines(list));
                 }
-                lines.RemoveAll(line => Definitions.Exists(d => d.Key == line.Split('\t')[0]));
-                lines.AddRange(Lines);
+                foreach (KeyValuePair<string, byte[]> definition in Definitions)
+                {
+                    File.WriteAllBytes(Path.Combine(libPath, NameOf(definition.Key)), definition.Value);
+                    lines.RemoveAll(line => NameOf(line) == NameOf(definition.Key));
+                    lines.Add(definition.Key);
+                }
                 File.WriteAllLines(list, lines.ToArray());
                 Definitions.Clear();
-                Lines.Clear();
             }
         }
     }

@@ -45,12 +45,9 @@ namespace Agilent.B1500.StaService
 
         private void disconnect()
         {
-            SessionServer newSession = session;
-            int newCookie = cookie;
-
-            if (newSession != null)
+            if (session != null)
             {
-                newSession.Logoff(newCookie);
+                session.Logoff(cookie);
 
                 session = null;
                 svcentry = null;
@@ -60,23 +57,17 @@ namespace Agilent.B1500.StaService
 
         private void createWorkspace()
         {
-            // Get Service Entry
-            IServiceEntry newSvcentry = svcentry;
-
             // Get WorkspaceService
-            IWorkspaceManagement newWsmgmt = newSvcentry.WorkspaceServiceProvider.CreateWorkspaceManagement();
+            IWorkspaceManagement wsmgmt = svcentry.WorkspaceServiceProvider.CreateWorkspaceManagement();
 
             // Create new Workspace
-            newWsmgmt.CreateWorkspace();
+            wsmgmt.CreateWorkspace();
         }
 
         private void createApplicationTestOperation()
         {
-            // Get Service Entry
-            IServiceEntry newSvcentry = svcentry;
-
             // Get TestBench service
-            ITestBench testbench = newSvcentry.TestBenchServiceProvider.CreateTestBench();
+            ITestBench testbench = svcentry.TestBenchServiceProvider.CreateTestBench();
 
             // Get Application Test Operation
             appope = testbench.Fixtures.ApplicationTest;
@@ -84,12 +75,9 @@ namespace Agilent.B1500.StaService
 
         private void importApplicationTestDefinition(KeyValuePair<string, string[]> entry)
         {
-            // Get Application Test Operation
-            IApplicationTestSetupFixture newAppOpe = appope;
-
             using (PackageTransporter pt = new PackageTransporter(entry.Key))
             {
-                newAppOpe.UpdateDefinitions(pt, entry.Value); // Logged and committed in library
+                appope.UpdateDefinitions(pt, entry.Value); // Logged and committed in library
             }
         }
 

@@ -22,15 +22,13 @@ namespace Agilent.B1500.StaService
 
         public void AddArgs(string[] args)
         {
-            StringCollection l = argList;
-
             if (args != null && args.Length > 0)
             {
                 foreach (string arg in args)
                 {
-                    if (arg != null && arg.Length > 0 && !(l.Contains(arg)))
+                    if (arg != null && arg.Length > 0 && !(argList.Contains(arg)))
                     {
-                        l.Add(arg);
+                        argList.Add(arg);
                     }
                 }
             }
@@ -53,13 +51,12 @@ namespace Agilent.B1500.StaService
 
         public string GetArgValue(string argKey, bool caseSensitive)
         {
-            StringCollection l = argList;
             int index = indexOf(argKey, caseSensitive);
             string value = string.Empty;
 
             if (index != -1)
             {
-                string line = l[index];
+                string line = argList[index];
                 int sep = line.IndexOf(':');
                 if (sep != -1)
                 {
@@ -73,15 +70,14 @@ namespace Agilent.B1500.StaService
         // Private member methods
         private int indexOf(string argKey, bool caseSensitive)
         {
-            StringCollection l = argList;
             int index = -1;
 
             if (argKey != null && argKey.Length > 0)
             {
                 argKey = caseSensitive ? argKey : argKey.ToUpper();
-                for (int n = 0; n < l.Count; n++)
+                for (int n = 0; n < argList.Count; n++)
                 {
-                    string line = l[n];
+                    string line = argList[n];
                     line = line.TrimStart("/-".ToCharArray());
                     string key = line.Split(':')[0];
                     key = caseSensitive ? key : key.ToUpper();
@@ -100,16 +96,15 @@ namespace Agilent.B1500.StaService
         {
             const string delimiter = ", ";
 
-            StringCollection l = argList;
             StringBuilder s = new StringBuilder();
 
-            if (l.Count > 0)
+            if (argList.Count > 0)
             {
-                s.Append(l[0]);
-                for (int n = 1; n < l.Count; n++)
+                s.Append(argList[0]);
+                for (int n = 1; n < argList.Count; n++)
                 {
                     s.Append(delimiter);
-                    s.Append(l[n]);
+                    s.Append(argList[n]);
                 }
             }
             else
